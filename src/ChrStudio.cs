@@ -6,7 +6,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using AForge.Imaging.Filters;
-using AForge.Vision.Motion;
 
 using ImageManipulation;
 
