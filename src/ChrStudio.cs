@@ -261,6 +261,7 @@ namespace Blocdetector
 			// Methods 1 to 3 go to grayscale first because the AForge dithering filters take 8bpp
 			// grayscale images.
 			AForge.Imaging.Filters.IFilter toGray = AForge.Imaging.Filters.Grayscale.CommonAlgorithms.RMY;
+			Bitmap color = b;
 			
 			// create filter
 			switch(Properties.Settings.Default.binarization_method)
@@ -312,6 +313,7 @@ namespace Blocdetector
 					dithering2.ApplyInPlace(b);
 				    break;
 			}
+			if(b != color) color.Dispose();
 			
 			return b;
 		}
@@ -332,6 +334,7 @@ namespace Blocdetector
 			dst = BlackNWhite((Bitmap)frames[frameNumber].Source);
 			
 			Bitmap cnv = BConverter.ConvertImage(dst);
+			dst.Dispose();
 
 			frames[frameNumber].Data = BConverter.Data;
 			frames[frameNumber].Conversion = cnv;
@@ -346,7 +349,7 @@ namespace Blocdetector
 			Msg("Convert frame" + frameNumber);
 			dst = BlackNWhite((Bitmap)frames[frameNumber].Source);
 			
-			frames[frameNumber].Data = BConverter.Data;
+			frames[frameNumber].Data = null;
 			frames[frameNumber].Conversion = dst;
 			
 			return true;
@@ -512,6 +515,7 @@ namespace Blocdetector
 			}
 
 			Exception err;
+			AForge.Video.VFW.AVIWriter writer = null;
 			int i=0;
 			int FrameRate = 20;
 			
@@ -522,7 +526,7 @@ namespace Blocdetector
 
 			try
 			{
-				var writer = new AForge.Video.VFW.AVIWriter();
+				writer = new AForge.Video.VFW.AVIWriter();
 				
 				int count = writer.Codec.Length; // list available codecs
 				
@@ -541,6 +545,7 @@ namespace Blocdetector
 					bitmap = (Bitmap)resizeImage(frames[i].Conversion, width, height, InterpolationMode.NearestNeighbor);
 					
 					writer.AddFrame(bitmap);
+					bitmap.Dispose();
 					
 					SetProgressPosition(i+1);
 				}
@@ -550,6 +555,7 @@ namespace Blocdetector
 			catch (Exception ex)
 			{
 				err = ex;
+				try { if(writer != null) writer.Close(); } catch (Exception) {}
 				// i is the index of the frame being written when the error occurred.
 				MessageBox.Show(err.Message, "SaveAvi() Error at frame #" + i + "/" + frames.Count, MessageBoxButtons.OK,MessageBoxIcon.Error);
 				return false;

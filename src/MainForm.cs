@@ -17,6 +17,10 @@ namespace Blocdetector
 		public MainForm()
 		{
 			Properties.Settings settings = Properties.Settings.Default;
+			// Mono writes a setting still at its default as an empty value, which reads back as
+			// Color.Empty: setting the colours has them written.
+			settings.color1 = settings.color1;
+			settings.color2 = settings.color2;
 
 			Text = "ChrStudio";
 			StartPosition = FormStartPosition.Manual;

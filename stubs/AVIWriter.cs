@@ -52,17 +52,21 @@ namespace AForge.Video.VFW
 			frames++;
 		}
 
+		// The file is released even when the index can't be written.
 		public void Close()
 		{
-			Text("idx1");
-			file.Write(frames * 16);
-			for(int i=0; i<frames; i++)
+			try
 			{
-				Text("00db");
-				Ints(0x10, 4 + i * (8 + frameSize), frameSize);
+				Text("idx1");
+				file.Write(frames * 16);
+				for(int i=0; i<frames; i++)
+				{
+					Text("00db");
+					Ints(0x10, 4 + i * (8 + frameSize), frameSize);
+				}
+				WriteHeaders();
 			}
-			WriteHeaders();
-			file.Close();
+			finally { file.Close(); }
 		}
 
 		// Written at Open, then again at Close with the frame count.
