@@ -42,7 +42,7 @@ namespace Blocdetector
 		/// </summary>
 		public static event MyEventHandler NewBitmap
 		{
-			add {Handler = (MyEventHandler)Delegate.Combine(Handler, value);}
+			add {Handler += value;}
 			remove {Handler -= value;}
 		}
 
@@ -50,7 +50,7 @@ namespace Blocdetector
 		
 		public static event ShowFrameEventHandler ShowFrame
 		{
-			add {FrameHandler = (ShowFrameEventHandler)Delegate.Combine(FrameHandler, value);}
+			add {FrameHandler += value;}
 			remove {FrameHandler -= value;}
 		}
 		
@@ -58,7 +58,7 @@ namespace Blocdetector
 		
 		public static event NewMsgEventHandler NewMsg
 		{
-			add {MsgHandler = (NewMsgEventHandler)Delegate.Combine(MsgHandler, value);}
+			add {MsgHandler += value;}
 			remove {MsgHandler -= value;}
 		}
 
@@ -66,7 +66,7 @@ namespace Blocdetector
 
 		public static event SetProgressHandler SetProgressMax
 		{
-			add {SetProgressMaxHandler = (SetProgressHandler)Delegate.Combine(SetProgressMaxHandler, value);}
+			add {SetProgressMaxHandler += value;}
 			remove {SetProgressMaxHandler -= value;}
 		}
 
@@ -74,7 +74,7 @@ namespace Blocdetector
 
 		public static event SetProgressValue SetProgressPos
 		{
-			add {SetProgressPosHandler = (SetProgressValue)Delegate.Combine(SetProgressPosHandler, value);}
+			add {SetProgressPosHandler += value;}
 			remove {SetProgressPosHandler -= value;}
 		}
 
