@@ -180,7 +180,7 @@ namespace Blocdetector
 			Application.DoEvents();
 			for(int i=0; i<fileNames.Length; i++)
 			{
-				string filename = fileNames[i].ToString();
+				string filename = fileNames[i];
 
 				Msg("Adding "+ Path.GetFileName(filename) + " (" + (i+1) +"/"+fileNames.Length + ")");
 				AddImageFile(filename);
@@ -221,10 +221,10 @@ namespace Blocdetector
 			if(b.Width == nWidth && b.Height == nHeight) return b;
 			
 			Bitmap result = new Bitmap(nWidth, nHeight);
-			using (Graphics g = Graphics.FromImage((Image)result))
+			using (Graphics g = Graphics.FromImage(result))
 			{
 				g.InterpolationMode = interpol;
-				g.DrawImage((Image)b, 0, 0, nWidth, nHeight);
+				g.DrawImage(b, 0, 0, nWidth, nHeight);
 			}
 			return result;
 		}
@@ -234,13 +234,13 @@ namespace Blocdetector
 			// Always returns a new 24bpp bitmap, whatever the source format. The input image is
 			// not disposed here.
 			Bitmap b = new Bitmap(destWidth, destHeight, PixelFormat.Format24bppRgb);
-			Graphics g = Graphics.FromImage((Image)b);
+			Graphics g = Graphics.FromImage(b);
 			g.InterpolationMode = interpol;
 
 			g.DrawImage(imgToResize, 0, 0, destWidth, destHeight);
 			g.Dispose();
 			
-			return (Image)b;
+			return b;
 		}
 		
 		public static Bitmap BlackNWhite(Bitmap src)
@@ -297,7 +297,7 @@ namespace Blocdetector
 					// ErrorDiffusionToAdjacentNeighbors
 					var dithering = new AForge.Imaging.Filters.ErrorDiffusionToAdjacentNeighbors(diffusionMatrix);
 					
-					dithering.ThresholdValue = (int)(treshold); 
+					dithering.ThresholdValue = treshold; 
 
 					dithering.ApplyInPlace(b);
 
@@ -309,7 +309,7 @@ namespace Blocdetector
 					// FloydSteinbergDithering
 					var dithering2 = new AForge.Imaging.Filters.FloydSteinbergDithering();
 
-					dithering2.ThresholdValue = (int)treshold;
+					dithering2.ThresholdValue = treshold;
 					dithering2.ApplyInPlace(b);
 				    break;
 			}
@@ -435,7 +435,7 @@ namespace Blocdetector
 						
 						// Round-tripping through GIF bytes gives an image that no longer depends
 						// on myImage or bitmap. Both are disposed before the frame is used.
-						byte[] array = imageToByteArray((Image)bitmap, ImageFormat.Gif);
+						byte[] array = imageToByteArray(bitmap, ImageFormat.Gif);
 						
 						Application.DoEvents();
 
