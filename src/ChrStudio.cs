@@ -501,34 +501,29 @@ namespace Blocdetector
 			int width = frames[0].Source.Width;
 			int height = frames[0].Source.Height;
 			
-			FormResize formDEPART = new FormResize();
-			formDEPART.Text = "Set video size";
-			formDEPART.NewWidth = width;
-			formDEPART.NewHeight = height;
+			FormResize formSize = new FormResize();
+			formSize.Text = "Set video size";
+			formSize.NewWidth = width;
+			formSize.NewHeight = height;
 
-			DialogResult sdf = formDEPART.ShowDialog();
-
-			if (sdf == DialogResult.OK)
+			if (formSize.ShowDialog() == DialogResult.OK)
 			{
-			    width = formDEPART.NewWidth;
-				height = formDEPART.NewHeight;
+			    width = formSize.NewWidth;
+				height = formSize.NewHeight;
 			}
 
-			Exception err;
 			AForge.Video.VFW.AVIWriter writer = null;
 			int i=0;
 			int FrameRate = 20;
 			
 			FormFrameRate FPS = new FormFrameRate();
-			FPS.FrameRate = 20;
+			FPS.FrameRate = FrameRate;
 			if(FPS.ShowDialog() == DialogResult.OK)FrameRate = FPS.FrameRate;
 			else return false;
 
 			try
 			{
 				writer = new AForge.Video.VFW.AVIWriter();
-				
-				int count = writer.Codec.Length; // list available codecs
 				
 				// FrameRate is set before Open because the AVI writer takes it when the file is
 				// opened.
@@ -554,10 +549,9 @@ namespace Blocdetector
 			}
 			catch (Exception ex)
 			{
-				err = ex;
 				try { if(writer != null) writer.Close(); } catch (Exception) {}
 				// i is the index of the frame being written when the error occurred.
-				MessageBox.Show(err.Message, "SaveAvi() Error at frame #" + i + "/" + frames.Count, MessageBoxButtons.OK,MessageBoxIcon.Error);
+				MessageBox.Show(ex.Message, "SaveAvi() Error at frame #" + i + "/" + frames.Count, MessageBoxButtons.OK,MessageBoxIcon.Error);
 				return false;
 			}
 			

@@ -14,12 +14,10 @@ namespace AForge.Video.VFW
 		BinaryWriter file;
 		int width, height, frameSize, frames;
 
-		public string Codec { get; set; }
 		public int FrameRate { get; set; }
 
 		public AVIWriter()
 		{
-			Codec = "DIB ";
 			FrameRate = 25;
 		}
 
@@ -84,7 +82,7 @@ namespace AForge.Video.VFW
 			file.Write(116);
 			Text("strlstrh");
 			file.Write(56);
-			Text("vids" + Codec);
+			Text("vidsDIB ");
 			Ints(0, 0, 0, 1, FrameRate, 0, frames, frameSize, -1, 0, 0, width | height << 16);
 			Text("strf");
 			Ints(40, 40, width, height, 1 | 24 << 16, 0, frameSize, 0, 0, 0, 0);
